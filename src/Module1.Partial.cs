@@ -1,0 +1,226 @@
+using System;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Security;
+using Bentley.Ustn;
+using Bentley.ManagedIFCFileIO;
+using Bentley.ECObjects.Schema;
+using Bentley.DGNECPlugin;
+
+internal partial class Module1
+{
+	[FixedAddressValueType]
+	internal static int initializationCount;
+	[FixedAddressValueType]
+	internal unsafe static void* atexitBegin;
+	[FixedAddressValueType]
+	internal unsafe static void* atexitEnd;
+	[FixedAddressValueType]
+	internal static uint atexitListSize;
+	// uint.MaxValue: no DLL notification has been recorded.
+	[FixedAddressValueType]
+	internal static uint __native_dllmain_reason = uint.MaxValue;
+	[FixedAddressValueType]
+	internal static uint __native_vcclrit_reason = uint.MaxValue;
+	[FixedAddressValueType]
+	internal static __enative_startup_state __native_startup_state;
+	[FixedAddressValueType]
+	internal static bool perProcessInitialized;
+	[FixedAddressValueType]
+	internal static bool nativeInitialized;
+	[FixedAddressValueType]
+	internal static bool nativeInitializedFromConstructor;
+
+	[MethodImpl(MethodImplOptions.Unmanaged)]
+	[SuppressUnmanagedCodeSecurity]
+	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
+	public unsafe static extern double mdlModelRef_getUnitsPerMeter(DgnModelRef* modelRef);
+
+	/// <summary>
+	/// The module's start: the language support is loaded once, when the assembly is first used,
+	/// with a handle that carries the message of the step under way.
+	/// </summary>
+	unsafe static Module1()
+	{
+		CrtImplementationDetails.LanguageSupport languageSupport;
+		AllocateLanguageHandle(&languageSupport);
+		try
+		{
+			LoadLanguageSupport(&languageSupport);
+		}
+		finally
+		{
+			FreeLanguageHandle(&languageSupport);
+		}
+	}
+	internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* s)
+	{
+		ReportInitFailure(s);
+		_initatexit_app_domain();
+		ReportUnloadRegistrationFailure(s);
+		// From here on the unload handler runs the exit.
+		exitHooked = 1;
+	}
+	/// <summary>
+	/// The per-process start: the native side, then the per-process exit list. Each runs while
+	/// IsStartupPending says it is still to do; RunExitCleanup undoes both.
+	/// </summary>
+	internal static void InitializeDefaultDomain()
+	{
+		if (HasNativeData() && !nativeInitialized)
+		{
+			// A native start still under way cannot be entered again from here.
+			if (__native_startup_state == __enative_startup_state.__initializing)
+			{
+				throw new InvalidOperationException("The native start of the module is already under way.");
+			}
+			// A native side started elsewhere is not this module's to end.
+			if (__native_startup_state == __enative_startup_state.__uninitialized)
+			{
+				__native_startup_state = __enative_startup_state.__initialized;
+				nativeInitializedFromConstructor = true;
+			}
+			nativeInitialized = true;
+		}
+		if (HasPerProcessData() && !perProcessInitialized)
+		{
+			_initatexit_m();
+			perProcessInitialized = true;
+		}
+	}
+	internal unsafe static void UninitializeDefaultDomain()
+	{
+		RunExitCleanup(null);
+	}
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool HasPerProcessData()
+	{
+		// The module keeps per-process data: its exit list.
+		return true;
+	}
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool HasNativeData()
+	{
+		// The module keeps native data: the state of the native libraries it calls.
+		return true;
+	}
+	internal unsafe static void _app_exit_callback()
+	{
+		RunExitList(ref __onexitbegin_app_domain, ref __onexitend_app_domain, ref __exit_list_size_app_domain);
+	}
+	internal unsafe static void _exit_callback()
+	{
+		RunExitList(ref atexitBegin, ref atexitEnd, ref atexitListSize);
+	}
+	/// <summary>
+	/// Runs an exit list from its last entry back to its first, frees it and gives back the depth
+	/// taken when it was made. A list not made, or already run, has size 0 and is left alone.
+	/// </summary>
+	internal unsafe static void RunExitList(ref void* begin, ref void* end, ref uint size)
+	{
+		if (size == 0u)
+		{
+			return;
+		}
+		size = 0u;
+		void** first = (void**)_decode_pointer(begin);
+		void** last = (void**)_decode_pointer(end);
+		while (last > first)
+		{
+			last--;
+			delegate*<void> callback = (delegate*<void>)*last;
+			if (callback != null)
+			{
+				callback();
+			}
+		}
+		Marshal.FreeHGlobal((IntPtr)first);
+		begin = _encoded_null();
+		end = begin;
+		ReleaseAtexitDepth();
+	}
+	internal unsafe static void SetManagedToken(object value)
+	{
+		managedTokenHandle = GCHandle.ToIntPtr(GCHandle.Alloc(value)).ToPointer();
+	}
+	internal unsafe static void ReleaseManagedToken()
+	{
+		if (managedTokenHandle != null)
+		{
+			GCHandle.FromIntPtr(new IntPtr(managedTokenHandle)).Free();
+			managedTokenHandle = null;
+		}
+	}
+	/// <summary>
+	/// The 32-byte IO object: the embedded DgnFileHandle at offset 4 with the handle itself at 8,
+	/// -1 for no handle, and the DgnFile at 16. All other bytes are cleared.
+	/// </summary>
+	internal unsafe static IFCFileIO* ConstructIfcFileIO(IFCFileIO* s, DgnFile* pFile)
+	{
+		*s = default(IFCFileIO);
+		*(nint*)((byte*)s + 8) = -1;
+		*(DgnFile**)((byte*)s + 16) = pFile;
+		return s;
+	}
+	/// <summary>The 20-byte reader: the cache at offset 4 and the file IO at 12.</summary>
+	internal unsafe static IFCIOModelReader* ConstructIfcModelReader(IFCIOModelReader* s, DgnCache* pCache, IFCFileIO* pFileIO)
+	{
+		*s = default(IFCIOModelReader);
+		*(DgnCache**)((byte*)s + 4) = pCache;
+		*(IFCFileIO**)((byte*)s + 12) = pFileIO;
+		return s;
+	}
+	/// <summary>
+	/// File coordinates are in metres. Model units are divided by the model's units per metre on
+	/// the way to the file (false) and multiplied by them on the way to the model (true).
+	/// </summary>
+	internal unsafe static IfcTransform hl(string schemaName, [MarshalAs(UnmanagedType.U1)] bool toModel, DgnModelRef* pModelRef)
+	{
+		double unitsPerMeter = mdlModelRef_getUnitsPerMeter(pModelRef);
+		return new IfcTransform(toModel ? unitsPerMeter : 1.0 / unitsPerMeter);
+	}
+	internal unsafe static IECSchema LocateSchema(string schemaName, DgnModelRef* pModelRef)
+	{
+		return ModelSchemas.Find(new IntPtr((void*)pModelRef), schemaName);
+	}
+	/// <summary>Offset 20 takes the length, and a terminating 0 follows the last character.</summary>
+	internal unsafe static void SetStdStringLength(std.StdString* s, uint _Newsize)
+	{
+		*(int*)((byte*)s + 20) = (int)_Newsize;
+		GetStdStringData(s)[_Newsize] = '\0';
+	}
+	/// <summary>
+	/// The characters move to a heap buffer of the new capacity, with room for the terminator,
+	/// keeping the first _Oldlen of them. An old heap buffer is freed.
+	/// </summary>
+	internal unsafe static void GrowStdString(std.StdString* s, uint _Newsize, uint _Oldlen)
+	{
+		char* ptr = AllocateCharBuffer(null, _Newsize + 1);
+		if (0u < _Oldlen)
+		{
+			MoveWideChars(ptr, _Newsize + 1, GetStdStringData(s), _Oldlen);
+		}
+		if (8u <= (uint)(*(int*)((byte*)s + 24)))
+		{
+			memutil_free(*(void**)((byte*)s + 4));
+		}
+		*(nint*)((byte*)s + 4) = (nint)ptr;
+		*(int*)((byte*)s + 24) = (int)_Newsize;
+		SetStdStringLength(s, _Oldlen);
+	}
+	internal unsafe static std.StdString* AssignChars(std.StdString* s, char* _Ptr, uint _Count)
+	{
+		// Characters of the string itself are taken as its own substring, since a resize could
+		// free them before they are copied.
+		if (IsInsideStdString(s, _Ptr))
+		{
+			return AssignSubstring(s, s, (uint)(_Ptr - GetStdStringData(s)), _Count);
+		}
+		if (ResizeStdString(s, _Count, false))
+		{
+			MoveWideChars(GetStdStringData(s), (uint)(*(int*)((byte*)s + 24)), _Ptr, _Count);
+			SetStdStringLength(s, _Count);
+		}
+		return s;
+	}
+}
