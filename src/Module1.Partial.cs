@@ -62,8 +62,8 @@ internal partial class Module1
 		exitHooked = 1;
 	}
 	/// <summary>
-	/// The per-process start: the native side, then the per-process exit list. Each runs while
-	/// IsStartupPending says it is still to do; RunExitCleanup undoes both.
+	/// The per-process start: the native side, then the per-process exit list, each only once;
+	/// RunExitCleanup undoes both.
 	/// </summary>
 	internal static void InitializeDefaultDomain()
 	{
