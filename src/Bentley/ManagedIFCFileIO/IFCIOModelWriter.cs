@@ -28,9 +28,9 @@ namespace Bentley.ManagedIFCFileIO
             [MarshalAs(UnmanagedType.U1)] bool wantLogging, IntPtr modelRefIntPtr, IEnumerable<IECInstance> modelInstances)
         {
             IfcProgress progress;
-            // 32768 marks failure; it stays unless the writer runs, and only a writer result of 0
-            // makes Write return true.
-            int retVal = 32768;
+            // Failure stays unless the writer runs, and only a writer result of Success makes Write
+            // return true.
+            int retVal = IfcWriter.Failure;
 
             DgnModelRef* msDgnModelRef = (DgnModelRef*)modelRefIntPtr.ToPointer();
            
@@ -38,7 +38,7 @@ namespace Bentley.ManagedIFCFileIO
 
             // A null model reference or an empty schema or file name returns false before any
             // progress, logger or resource is created.
-            if ((0 == (long)msDgnModelRef) || 
+            if ((null == msDgnModelRef) || 
                (String.IsNullOrEmpty(schemaName)) || 
                (String.IsNullOrEmpty(fileName)))
             {
@@ -83,7 +83,7 @@ namespace Bentley.ManagedIFCFileIO
                 if (null == ecSchema)
                 {
                     IfcLogger.Error("ERROR : In that modelref, I cannot find schema : ", schemaName);
-                    retVal = 32768;
+                    retVal = IfcWriter.Failure;
                 }
                 else
                 {
@@ -94,7 +94,7 @@ namespace Bentley.ManagedIFCFileIO
 
                     // The IFC version given to the writer is parsed from the schema name, so the
                     // name must carry a version the sniffer can read.
-                    retVal = (int)ifcWriter.Write(fileName, (IntPtr)modelRefIntPtr, IfcFileSniffer.ParseIfcVersion(schemaName), progress, modelInstances);
+                    retVal = ifcWriter.Write(fileName, modelRefIntPtr, IfcFileSniffer.ParseIfcVersion(schemaName), progress, modelInstances);
                 }
 
             } // progress and logger null checks
@@ -104,7 +104,7 @@ namespace Bentley.ManagedIFCFileIO
 
             IfcLogger.Warning("INFO : done writing .ifc file ", fileName);
 
-            if (32768 == retVal)
+            if (IfcWriter.Failure == retVal)
                 IfcLogger.Warning("Problem writing ifc file", "");
 
 
@@ -114,7 +114,7 @@ namespace Bentley.ManagedIFCFileIO
             IfcLogger.DestroyIfcLoggerClass();
             IfcResource.DestroyIfcResourceClass();
 
-            ret = (0 == retVal) ? true: false;
+            ret = IfcWriter.Success == retVal;
 
             return ret;
 
