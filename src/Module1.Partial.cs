@@ -55,9 +55,9 @@ internal partial class Module1
 	}
 	internal unsafe static void InitializeLanguageSupport(CrtImplementationDetails.LanguageSupport* s)
 	{
-		ReportInitFailure(s);
+		StartDefaultDomain(s);
 		_initatexit_app_domain();
-		ReportUnloadRegistrationFailure(s);
+		RegisterForUnload(s);
 		// From here on the unload handler runs the exit.
 		exitHooked = 1;
 	}
@@ -174,7 +174,7 @@ internal partial class Module1
 	/// File coordinates are in metres. Model units are divided by the model's units per metre on
 	/// the way to the file (false) and multiplied by them on the way to the model (true).
 	/// </summary>
-	internal unsafe static IfcTransform hl(string schemaName, [MarshalAs(UnmanagedType.U1)] bool toModel, DgnModelRef* pModelRef)
+	internal unsafe static IfcTransform ReadIfcTransform(string schemaName, [MarshalAs(UnmanagedType.U1)] bool toModel, DgnModelRef* pModelRef)
 	{
 		double unitsPerMeter = mdlModelRef_getUnitsPerMeter(pModelRef);
 		return new IfcTransform(toModel ? unitsPerMeter : 1.0 / unitsPerMeter);

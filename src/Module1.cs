@@ -308,9 +308,9 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void LogFlush();
 	[SuppressUnmanagedCodeSecurity]
-	public static void LogNestedException(Exception t, Exception original)
+	public static void LogNestedException(Exception original, Exception nested)
 	{
-		Console.Error.WriteLine(t.Message + Environment.NewLine + original.Message);
+		Console.Error.WriteLine(original.Message + Environment.NewLine + nested.Message);
 	}
 	[SuppressUnmanagedCodeSecurity]
 	public static void RegisterUnloadHandler(EventHandler onProcessExit)
@@ -325,7 +325,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("MSVCR80.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* inexplicable);
+	public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* exceptionPointers);
 	[DllImport("MSVCR80.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -371,7 +371,7 @@ internal partial class Module1
 	{
 		return 0;
 	}
-	internal unsafe static int GetModelReaderBufferSize(DgnFileIO* s, DgnModelReader** ppStream, DgnCache* pCache)
+	internal unsafe static int GetModelReader(DgnFileIO* s, DgnModelReader** ppStream, DgnCache* pCache)
 	{
 		// Fixed status with no reader created. Most IO methods below return fixed codes and do no
 		// work.
@@ -416,7 +416,7 @@ internal partial class Module1
 	{
 		return 32768;
 	}
-	internal unsafe static int SetFileCache(DgnFileIO* s, DgnCache* pCacheD)
+	internal unsafe static int SetFileCache(DgnFileIO* s, DgnCache* pCache)
 	{
 		return 32768;
 	}
@@ -865,7 +865,7 @@ internal partial class Module1
 		// The count is in characters, so the byte size is doubled: 5 characters request 10 bytes.
 		return (char*)memutil_malloc(_Count << 1, 1299005804);
 	}
-	internal unsafe static char* FindWideChars(char* _First1, uint _Size, char* _First2, uint _Count)
+	internal unsafe static char* MoveWideCharsChecked(char* _First1, uint _Size, char* _First2, uint _Count)
 	{
 		return MoveWideChars(_First1, _Size, _First2, _Count);
 	}
@@ -966,7 +966,7 @@ internal partial class Module1
 	{
 		progressStateA = default(CrtImplementationDetails.Progress.State);
 	}
-	internal unsafe static void ReportInitFailure(CrtImplementationDetails.LanguageSupport* s)
+	internal unsafe static void StartDefaultDomain(CrtImplementationDetails.LanguageSupport* s)
 	{
 		// The message is stored before the step, so a failure during it is reported with this
 		// text.
@@ -974,7 +974,7 @@ internal partial class Module1
 		InitializeDefaultDomain();
 	}
 	[DebuggerStepThrough]
-	internal unsafe static void ReportUnloadRegistrationFailure(CrtImplementationDetails.LanguageSupport* s)
+	internal unsafe static void RegisterForUnload(CrtImplementationDetails.LanguageSupport* s)
 	{
 		// The message is set before registering, so a failure while registering is logged with the
 		// right text.
@@ -1033,9 +1033,9 @@ internal partial class Module1
 				UninitializeDefaultDomain();
 			}
 		}
-		catch (Exception t)
+		catch (Exception nested)
 		{
-			LogNestedException(innerException, t);
+			LogNestedException(innerException, nested);
 		}
 	}
 	[DebuggerStepThrough]

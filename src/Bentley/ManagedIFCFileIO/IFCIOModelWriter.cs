@@ -76,7 +76,7 @@ namespace Bentley.ManagedIFCFileIO
 
                 // The transform is read before the schema lookup, so it is read even when the
                 // schema is then missing.
-                IfcTransform ifcTransform = Module1.hl(schemaName, false, msDgnModelRef);
+                IfcTransform ifcTransform = Module1.ReadIfcTransform(schemaName, false, msDgnModelRef);
 
                 IECSchema ecSchema = Module1.FindOrLoadSchema(schemaName, msDgnModelRef);
 
