@@ -138,15 +138,15 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
-	public unsafe static extern void SetModelName(ModelInfo* s, char* __unnamed001);
+	public unsafe static extern void SetModelName(ModelInfo* s, char* name);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
-	public unsafe static extern void SetModelDescription(ModelInfo* s, char* __unnamed001);
+	public unsafe static extern void SetModelDescription(ModelInfo* s, char* description);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
-	public unsafe static extern void CopyModelInfo(ModelInfo* s, ModelInfo* __unnamed001);
+	public unsafe static extern void CopyModelInfo(ModelInfo* s, ModelInfo* source);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -166,7 +166,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
-	public unsafe static extern void SetDgnFileFlag(DgnFile* s, int __unnamed001);
+	public unsafe static extern void SetDgnFileFlag(DgnFile* s, int flag);
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
@@ -190,7 +190,7 @@ internal partial class Module1
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern DgnOpenStatus OpenFileHandle(DgnFileHandle* s, char* __unnamed001, DgnFileOpenMode __unnamed002, [MarshalAs(UnmanagedType.U1)] bool __unnamed003, bool* __unnamed004, int* __unnamed005);
+	public unsafe static extern DgnOpenStatus OpenFileHandle(DgnFileHandle* s, char* fileName, DgnFileOpenMode openMode, [MarshalAs(UnmanagedType.U1)] bool __unnamed003, bool* __unnamed004, int* __unnamed005);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("MSVCR80.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
@@ -218,7 +218,7 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int SetFileHandlePath(DgnFileHandle* s, char* __unnamed001);
+	public unsafe static extern int SetFileHandlePath(DgnFileHandle* s, char* path);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -270,7 +270,7 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-	public unsafe static extern void* memutil_malloc(uint __unnamed001, int __unnamed002);
+	public unsafe static extern void* memutil_malloc(uint size, int tag);
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[SuppressUnmanagedCodeSecurity]
@@ -278,7 +278,7 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[DllImport("MSVCR80.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-	public unsafe static extern void delete(void* __unnamed001);
+	public unsafe static extern void delete(void* ptr);
 	[SuppressUnmanagedCodeSecurity]
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	public unsafe static extern void* _getFiberPtrId();
@@ -367,7 +367,7 @@ internal partial class Module1
 	{
 		return true;
 	}
-	internal unsafe static int GetFileHash(DgnFileIO* s, CryptographerHash* t)
+	internal unsafe static int GetFileHash(DgnFileIO* s, CryptographerHash* hash)
 	{
 		return 0;
 	}
@@ -400,7 +400,7 @@ internal partial class Module1
 	{
 		return 32768;
 	}
-	internal unsafe static int SetStorage(DgnFileIO* s, IStorage* __unnamed000, [MarshalAs(UnmanagedType.U1)] bool isSameFile)
+	internal unsafe static int SetStorage(DgnFileIO* s, IStorage* storage, [MarshalAs(UnmanagedType.U1)] bool isSameFile)
 	{
 		return 32768;
 	}
@@ -420,11 +420,11 @@ internal partial class Module1
 	{
 		return 32768;
 	}
-	internal unsafe static int GetFileStorage(DgnFileIO* s, void** t)
+	internal unsafe static int GetFileStorage(DgnFileIO* s, void** pStorage)
 	{
 		return 32768;
 	}
-	internal unsafe static int GetFileStream(DgnFileIO* s, void** t)
+	internal unsafe static int GetFileStream(DgnFileIO* s, void** pStream)
 	{
 		return 32768;
 	}
@@ -455,7 +455,7 @@ internal partial class Module1
 	internal unsafe static void NotifyAfterSave(DgnFileIO* s, [MarshalAs(UnmanagedType.U1)] bool fromSaveAs)
 	{
 	}
-	internal unsafe static int EmbedFile(DgnFileIO* s, char* fileName, char* embedName, std.StdAliasMap* aliases, IDgnFileLoadContext* __unnamed003)
+	internal unsafe static int EmbedFile(DgnFileIO* s, char* fileName, char* embedName, std.StdAliasMap* aliases, IDgnFileLoadContext* pLoadContext)
 	{
 		// Embedded files are not supported. Every embedded-file operation returns this fixed code
 		// or null.
@@ -465,7 +465,7 @@ internal partial class Module1
 	{
 		return 98305;
 	}
-	internal unsafe static int RemoveEmbeddedFile(DgnFileIO* s, uint t)
+	internal unsafe static int RemoveEmbeddedFile(DgnFileIO* s, uint embeddedFileId)
 	{
 		return 98305;
 	}
@@ -473,7 +473,7 @@ internal partial class Module1
 	{
 		return null;
 	}
-	internal unsafe static int CreateEmbeddedFileIO(DgnFileIO* s, DgnFileIO** newFileIO, DgnFile* __unnamed001, uint embeddedID)
+	internal unsafe static int CreateEmbeddedFileIO(DgnFileIO* s, DgnFileIO** newFileIO, DgnFile* pFile, uint embeddedID)
 	{
 		return 98305;
 	}
@@ -485,10 +485,10 @@ internal partial class Module1
 	{
 		return null;
 	}
-	internal unsafe static void SetCacheForIO(DgnFileIO* s, DgnCache* t)
+	internal unsafe static void SetCacheForIO(DgnFileIO* s, DgnCache* pCache)
 	{
 	}
-	internal unsafe static void SetDgnFileForIO(DgnFileIO* s, DgnFile* t)
+	internal unsafe static void SetDgnFileForIO(DgnFileIO* s, DgnFile* pFile)
 	{
 	}
 	internal unsafe static int InitIfcFromDonor(IFCFileIO* s, DesignFileHeader* pHdr, char* pFileName, DgnFileIO* pDonor)
@@ -588,10 +588,10 @@ internal partial class Module1
 		}
 		return result;
 	}
-	internal unsafe static void GetIfcCapabilities(IFCFileType* s, DgnFileCapabilities* t)
+	internal unsafe static void GetIfcCapabilities(IFCFileType* s, DgnFileCapabilities* capabilities)
 	{
-		*(sbyte*)t = 0;
-		*(sbyte*)((byte*)t + 1) = 0;
+		*(sbyte*)capabilities = 0;
+		*(sbyte*)((byte*)capabilities + 1) = 0;
 	}
 	internal unsafe static int CreateIfcModelReader(IFCFileIO* s, DgnModelReader** ppStream, DgnCache* pCache)
 	{
@@ -1100,11 +1100,11 @@ internal partial class Module1
 		*(int*)s = 0;
 	}
 	[DebuggerStepThrough]
-	internal unsafe static ManagedHandle* SetManagedHandleMessage(ManagedHandle* s, string t)
+	internal unsafe static ManagedHandle* SetManagedHandleMessage(ManagedHandle* s, string message)
 	{
 		IntPtr value = new IntPtr(*(int*)s);
 		GCHandle gCHandle = (GCHandle)value;
-		gCHandle.Target = t;
+		gCHandle.Target = message;
 		return s;
 	}
 	internal unsafe static string GetManagedHandleMessage(ManagedHandle* s)
