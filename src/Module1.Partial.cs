@@ -181,7 +181,7 @@ internal partial class Module1
 	}
 	internal unsafe static IECSchema LocateSchema(string schemaName, DgnModelRef* pModelRef)
 	{
-		return ModelSchemas.Find(new IntPtr((void*)pModelRef), schemaName);
+		return ModelSchemas.Find(new IntPtr(pModelRef), schemaName);
 	}
 	/// <summary>Offset 20 takes the length, and a terminating 0 follows the last character.</summary>
 	internal unsafe static void SetStdStringLength(std.StdString* s, uint _Newsize)

@@ -583,7 +583,7 @@ internal partial class Module1
 			// exception path.
 			if (!flag)
 			{
-				delete((void*)ptr);
+				delete(ptr);
 			}
 		}
 		return result;
@@ -617,7 +617,7 @@ internal partial class Module1
 		{
 			if (!flag)
 			{
-				delete((void*)ptr);
+				delete(ptr);
 			}
 		}
 		*ppStream = (DgnModelReader*)value;
@@ -653,8 +653,7 @@ internal partial class Module1
 		IECSchema iECSchema = LocateSchema(schemaName, pModelRef);
 		if (iECSchema == null)
 		{
-			IntPtr p0 = new IntPtr((void*)mdlModelRef_getCache(pModelRef));
-			iECSchema = ECXAttributes.FindStoredSchema(p0, schemaName, 1, 0);
+			iECSchema = ECXAttributes.FindStoredSchema(new IntPtr(mdlModelRef_getCache(pModelRef)), schemaName, 1, 0);
 		}
 		return iECSchema;
 	}
@@ -1120,7 +1119,7 @@ internal partial class Module1
 		if (managedTokenHandle != null)
 		{
 			IntPtr value = new IntPtr(managedTokenHandle);
-			return (ValueType)GCHandle.FromIntPtr(value);
+			return GCHandle.FromIntPtr(value);
 		}
 		return null;
 	}
@@ -1174,14 +1173,13 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_m()
 	{
-		bool flag = true;
 		int result = 0;
-		if (EnsureManagedTokenReady() == flag)
+		if (EnsureManagedTokenReady())
 		{
 			// 128 bytes hold 32 pointer entries on a 32-bit process. The list starts empty with
 			// begin equal to end, and the stored pointer is kept encoded.
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			atexitBegin = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			atexitBegin = _encode_pointer(intPtr.ToPointer());
 			atexitEnd = atexitBegin;
 			// This size must match the allocation: 128 bytes / 4 = 32 entries.
 			atexitListSize = 32u;
@@ -1192,11 +1190,10 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal unsafe static int _initatexit_app_domain()
 	{
-		bool flag = true;
-		if (EnsureManagedTokenReady() == flag)
+		if (EnsureManagedTokenReady())
 		{
 			IntPtr intPtr = Marshal.AllocHGlobal(128);
-			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(intPtr.ToPointer());
+			__onexitbegin_app_domain = _encode_pointer(intPtr.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;
 		}
