@@ -1127,16 +1127,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool HasManagedToken()
 	{
-		int num;
-		if (GetManagedToken() == null)
-		{
-			num = 0;
-		}
-		else
-		{
-			num = 1;
-		}
-		return (byte)num != 0;
+		return GetManagedToken() != null;
 	}
 	[DebuggerStepThrough]
 	internal unsafe static void EnsureManagedToken()
