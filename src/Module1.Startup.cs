@@ -1,11 +1,6 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using System.Security;
-using Bentley.Ustn;
-using Bentley.ManagedIFCFileIO;
-using Bentley.ECObjects.Schema;
-using Bentley.DGNECPlugin;
 
 internal partial class Module1
 {
@@ -30,11 +25,6 @@ internal partial class Module1
 	internal static bool nativeInitialized;
 	[FixedAddressValueType]
 	internal static bool nativeInitializedFromConstructor;
-
-	[MethodImpl(MethodImplOptions.Unmanaged)]
-	[SuppressUnmanagedCodeSecurity]
-	[DllImport("dgnhost.dll", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
-	public unsafe static extern double mdlModelRef_getUnitsPerMeter(DgnModelRef* modelRef);
 
 	/// <summary>
 	/// The module's start: the language support is loaded once, when the assembly is first used,
@@ -150,77 +140,5 @@ internal partial class Module1
 			GCHandle.FromIntPtr(new IntPtr(managedTokenHandle)).Free();
 			managedTokenHandle = null;
 		}
-	}
-	/// <summary>
-	/// The 32-byte IO object: the embedded DgnFileHandle at offset 4 with the handle itself at 8,
-	/// -1 for no handle, and the DgnFile at 16. All other bytes are cleared.
-	/// </summary>
-	internal unsafe static IFCFileIO* ConstructIfcFileIO(IFCFileIO* s, DgnFile* pFile)
-	{
-		*s = default(IFCFileIO);
-		*(nint*)((byte*)s + 8) = -1;
-		*(DgnFile**)((byte*)s + 16) = pFile;
-		return s;
-	}
-	/// <summary>The 20-byte reader: the cache at offset 4 and the file IO at 12.</summary>
-	internal unsafe static IFCIOModelReader* ConstructIfcModelReader(IFCIOModelReader* s, DgnCache* pCache, IFCFileIO* pFileIO)
-	{
-		*s = default(IFCIOModelReader);
-		*(DgnCache**)((byte*)s + 4) = pCache;
-		*(IFCFileIO**)((byte*)s + 12) = pFileIO;
-		return s;
-	}
-	/// <summary>
-	/// File coordinates are in metres. Model units are divided by the model's units per metre on
-	/// the way to the file (false) and multiplied by them on the way to the model (true).
-	/// </summary>
-	internal unsafe static IfcTransform ReadIfcTransform(string schemaName, [MarshalAs(UnmanagedType.U1)] bool toModel, DgnModelRef* pModelRef)
-	{
-		double unitsPerMeter = mdlModelRef_getUnitsPerMeter(pModelRef);
-		return new IfcTransform(toModel ? unitsPerMeter : 1.0 / unitsPerMeter);
-	}
-	internal unsafe static IECSchema LocateSchema(string schemaName, DgnModelRef* pModelRef)
-	{
-		return ModelSchemas.Find(new IntPtr(pModelRef), schemaName);
-	}
-	/// <summary>Offset 20 takes the length, and a terminating 0 follows the last character.</summary>
-	internal unsafe static void SetStdStringLength(std.StdString* s, uint _Newsize)
-	{
-		*(int*)((byte*)s + 20) = (int)_Newsize;
-		GetStdStringData(s)[_Newsize] = '\0';
-	}
-	/// <summary>
-	/// The characters move to a heap buffer of the new capacity, with room for the terminator,
-	/// keeping the first _Oldlen of them. An old heap buffer is freed.
-	/// </summary>
-	internal unsafe static void GrowStdString(std.StdString* s, uint _Newsize, uint _Oldlen)
-	{
-		char* ptr = AllocateCharBuffer(null, _Newsize + 1);
-		if (0u < _Oldlen)
-		{
-			MoveWideChars(ptr, _Newsize + 1, GetStdStringData(s), _Oldlen);
-		}
-		if (8u <= (uint)(*(int*)((byte*)s + 24)))
-		{
-			memutil_free(*(void**)((byte*)s + 4));
-		}
-		*(nint*)((byte*)s + 4) = (nint)ptr;
-		*(int*)((byte*)s + 24) = (int)_Newsize;
-		SetStdStringLength(s, _Oldlen);
-	}
-	internal unsafe static std.StdString* AssignChars(std.StdString* s, char* _Ptr, uint _Count)
-	{
-		// Characters of the string itself are taken as its own substring, since a resize could
-		// free them before they are copied.
-		if (IsInsideStdString(s, _Ptr))
-		{
-			return AssignSubstring(s, s, (uint)(_Ptr - GetStdStringData(s)), _Count);
-		}
-		if (ResizeStdString(s, _Count, false))
-		{
-			MoveWideChars(GetStdStringData(s), (uint)(*(int*)((byte*)s + 24)), _Ptr, _Count);
-			SetStdStringLength(s, _Count);
-		}
-		return s;
 	}
 }
